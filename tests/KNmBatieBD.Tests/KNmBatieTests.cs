@@ -107,6 +107,7 @@ namespace KNmBatieBD.Tests
 
                 Assert.Equal(paquete, batie.AS_GetRecords("dspEmpleados", -1, out registros, 0, "SELECT", ref parametros, ref propietario));
                 Assert.Equal(1, registros);
+                Assert.Equal(new object[] { 2, "p1" }, (object[])parametros);
                 Assert.Equal("dspEmpleados:SELECT:p1,2:dspEmpleados:o", propietario);
                 Assert.Contains("dspEmpleados", ((string)batie.AS_GetProviderNames()).Split(','));
 
@@ -176,7 +177,7 @@ namespace KNmBatieBD.Tests
                 int registros;
                 batie.AS_GetRecords("dsp", -1, out registros, 0, null, ref parametros, ref propietario);
                 Assert.Equal("dsp:::o", propietario);
-                Assert.Equal("", parametros);
+                Assert.Equal(new object[] { "" }, (object[])parametros);
 
                 parametros = "p1";
                 propietario = "o";

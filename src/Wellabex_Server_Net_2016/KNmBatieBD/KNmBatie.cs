@@ -67,20 +67,9 @@ namespace KNmBatieBD
                     return result;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (result == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return result;
-                }
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -112,7 +101,7 @@ namespace KNmBatieBD
             try
             {
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parList, ref OwnerData);
-                Params = "";
+                Params = parList;
                 return result;
             }
             catch (FaultException e)
@@ -124,7 +113,7 @@ namespace KNmBatieBD
                 InicializaServer();
 
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parList, ref OwnerData);
-                Params = "";
+                Params = parList;
                 return result;
             }
             catch (TimeoutException)
@@ -132,7 +121,7 @@ namespace KNmBatieBD
                 InicializaServer();
 
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parList, ref OwnerData);
-                Params = "";
+                Params = parList;
                 return result;
             }
             catch (Exception e)
@@ -305,13 +294,13 @@ namespace KNmBatieBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -507,14 +496,9 @@ namespace KNmBatieBD
 
                 return respuesta;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] pData = (object[])pDataIN;
-                int respuesta = com.EjecutarSQL(pData, out outputDatos, out pStError);
-                pDataOUT = outputDatos;
-
-                return respuesta;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -542,6 +526,10 @@ namespace KNmBatieBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<ServiceReference.IKNmBatieWCF>(valueA, valueB).Channel;
         }
 

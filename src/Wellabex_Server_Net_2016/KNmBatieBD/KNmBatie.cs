@@ -89,7 +89,7 @@ namespace KNmBatieBD
             }
 
             object[] parList;
-            if (Params is object[] && (!(Params is System.DBNull)))
+            if (Params is object[])
             {
                 parList = (object[])Params;
             }
@@ -507,7 +507,7 @@ namespace KNmBatieBD
         }
         #endregion
         
-        public KNmBatie() : base()
+        public KNmBatie()
         {
         }
 

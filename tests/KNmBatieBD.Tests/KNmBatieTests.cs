@@ -11,7 +11,7 @@ namespace KNmBatieBD.Tests
         {
         }
 
-        #region Un test por trabajo
+        #region Llamadas del cliente
 
         [Fact]
         public void ProgramLogin_DevuelveCodigoYDatosDelServidor()

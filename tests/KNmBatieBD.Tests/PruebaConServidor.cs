@@ -3,6 +3,9 @@ using System.ServiceModel;
 using KNmBatieBD;
 using KNmBatieWCF;
 
+// Mono lee la configuracion de WCF sin bloqueo: dos ServiceHost creados a la vez chocan
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace KNmBatieBD.Tests
 {
     /// <summary>
